@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+
+namespace WebPrintOCX
+{
+    /// <summary>
+    /// 单笔数据查询结果
+    /// </summary>
+    public class SearchResultItem
+    {
+        //主键
+        public string DID;
+
+        //辅助信息
+        //参照： SearchResultSubItem.ToString()
+        public List<SearchResultSubItem> CFG;
+
+        public SearchResultItem()
+        {
+            DID = "";
+            CFG = new List<SearchResultSubItem>();
+        }
+
+        /// <summary>
+        /// Writes "DID":[a,b] with each sub item's text joined by commas, or "DID":[] when CFG is
+        /// empty. DID is not escaped, so a quote inside it breaks the output.
+        /// </summary>
+        public override string ToString()
+        {
+            string ss = "\"" + DID + "\":[";
+            string split1 = "";
+            foreach (SearchResultSubItem item in CFG)
+            {
+                ss += split1 + item.ToString();
+                split1 = ",";
+            }
+            ss += "]";
+            return ss;
+        }
+    }
+}
