@@ -102,7 +102,7 @@ namespace WebPrintOCX
 
         // IIDs接口说明的字符串形式
         private const string _IID_IDispatch = "{00020400-0000-0000-C000-000000000046}";
-        private const string _IID_IDispatchEx = "{a6ef9860-c720-11d0-9337-00a0c90dcaa9}";
+        private const string _IID_IDispatchEx = "{A6EF9860-C720-11D0-9337-00A0C90DCAA9}";
         private const string _IID_IPersistStorage = "{0000010A-0000-0000-C000-000000000046}";
         private const string _IID_IPersistStream = "{00000109-0000-0000-C000-000000000046}";
         private const string _IID_IPersistPropertyBag = "{37D84F60-42CB-11CE-8135-00AA004BB851}";
@@ -120,7 +120,7 @@ namespace WebPrintOCX
         public int GetInterfaceSafetyOptions(ref Guid riid, ref int pdwSupportedOptions, ref int pdwEnabledOptions)
         {
             int retval = E_FAIL;
-            string iid = riid.ToString("B");
+            string iid = riid.ToString("B").ToUpper();
             pdwSupportedOptions = INTERFACESAFE_FOR_UNTRUSTED_CALLER | INTERFACESAFE_FOR_UNTRUSTED_DATA;
 
             switch (iid)
@@ -150,7 +150,7 @@ namespace WebPrintOCX
         public int SetInterfaceSafetyOptions(ref Guid riid, int dwOptionSetMask, int dwEnabledOptions)
         {
             int retval = E_FAIL;
-            string iid = riid.ToString("B");
+            string iid = riid.ToString("B").ToUpper();
 
             switch (iid)
             {
@@ -235,6 +235,7 @@ namespace WebPrintOCX
                     case mode.print:
                         report.PrintSettings.ShowDialog = false;
                         report.Print();
+                        WebService.PrintedCall();
                         result = "";
                         break;
                     case mode.show:
@@ -339,8 +340,6 @@ namespace WebPrintOCX
             }
         }
 
-        private string CallURL;
-
         #endregion 私有方法
 
         //string rId 报表配置的ID
@@ -355,7 +354,7 @@ namespace WebPrintOCX
             WebService.BaseURL = baseUrl;
             WebService.Cookies = cookie;
             WebService.Platform = platform;
-            CallURL = printCallUrl;
+            WebService.CallURL = printCallUrl;
 
             reportTpl.Id = rId;
             reportTpl.Type = rType;

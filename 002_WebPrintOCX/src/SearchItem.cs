@@ -68,7 +68,7 @@ namespace WebPrintOCX
             _Name = name;
             _Value = value;
             _FieldId = fieldId;
-            _Data = Tools.XmlStringToDataTable(Tools.Base64Decode(dataXml));
+            _Data = string.IsNullOrEmpty(dataXml) ? new DataTable() : Tools.XmlStringToDataTable(Tools.Base64Decode(dataXml));
         }
 
         /// <summary>

@@ -22,11 +22,11 @@ namespace WebPrintOCX
 
         /// <summary>
         /// Writes "DID":[a,b] with each sub item's text joined by commas, or "DID":[] when CFG is
-        /// empty. DID is not escaped, so a quote inside it breaks the output.
+        /// empty. DID is escaped for JSON.
         /// </summary>
         public override string ToString()
         {
-            string ss = "\"" + DID + "\":[";
+            string ss = "\"" + Escape(DID) + "\":[";
             string split1 = "";
             foreach (SearchResultSubItem item in CFG)
             {
@@ -35,6 +35,14 @@ namespace WebPrintOCX
             }
             ss += "]";
             return ss;
+        }
+
+        /// <summary>
+        /// JSON 字符串转义：反斜杠与引号
+        /// </summary>
+        internal static string Escape(string value)
+        {
+            return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
     }
 }

@@ -20,6 +20,11 @@ namespace WebPrintOCX
             get { return _Mode; }
         }
 
+        public SearchItem SelectedItem
+        {
+            get { return (SearchItem)projectCtrl.SelectedItem; }
+        }
+
 
         public ValSeaCtrl(Boolean SingleMode = false, List<SearchItem> projects = null, SearchItem selectedItem = null)
         {

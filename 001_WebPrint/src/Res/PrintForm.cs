@@ -105,8 +105,7 @@ namespace WebPrint.Res
                 }
                 else
                 {
-                    string dec = System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(stream));
-                    byte[] byteArray = System.Text.Encoding.UTF8.GetBytes(dec);
+                    byte[] byteArray = System.Text.Encoding.UTF8.GetBytes(stream);
                     MemoryStream streamArray = new MemoryStream(byteArray);
 
                     report.FileName = name;
