@@ -11,7 +11,8 @@ namespace Tests
 {
     /// <summary>
     /// Drives modal windows from a test: a timer hands each newly shown window to the test's
-    /// script and closes every message box, keeping its text; after a minute it closes all.
+    /// script and closes every message box, keeping its text; after a minute, or when the script
+    /// fails, it closes all.
     /// </summary>
     static class Ui
     {
@@ -20,6 +21,7 @@ namespace Tests
             List<string> messages = new List<string>();
             HashSet<Form> seen = new HashSet<Form>();
             DateTime deadline = DateTime.Now.AddMinutes(1);
+            Exception failure = null;
             using (Timer timer = new Timer())
             {
                 timer.Interval = 100;
@@ -37,12 +39,25 @@ namespace Tests
                             form.Close();
                         }
                         else if (script != null)
-                            form.BeginInvoke(new Action(() => script(form)));
+                            form.BeginInvoke(new Action(() =>
+                            {
+                                try
+                                {
+                                    script(form);
+                                }
+                                catch (Exception e)
+                                {
+                                    failure = failure ?? e;
+                                    deadline = DateTime.Now;
+                                }
+                            }));
                     }
                 };
                 timer.Start();
                 show();
             }
+            if (failure != null)
+                throw new Exception("the window script failed", failure);
             return messages;
         }
 
