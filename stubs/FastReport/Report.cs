@@ -55,7 +55,12 @@ namespace FastReport
         /// <summary>FRX 文本，设计窗口编辑的就是它</summary>
         internal string Frx
         {
-            get { return frx.OuterXml; }
+            get
+            {
+                MemoryStream stream = new MemoryStream();
+                Save(stream);
+                return System.Text.Encoding.UTF8.GetString(stream.ToArray()).TrimStart('\uFEFF');
+            }
             set { Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(value))); }
         }
 

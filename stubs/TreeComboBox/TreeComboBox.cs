@@ -33,7 +33,15 @@ namespace TreeComboBox
             dropButton.Click += delegate { ShowDropDown(); };
             textBox.Click += delegate { ShowDropDown(); };
             treeView.HideSelection = false;
-            treeView.NodeMouseClick += delegate(object sender, TreeNodeMouseClickEventArgs e) { SelectedNode = e.Node; dropDown.Close(); };
+            treeView.NodeMouseClick += delegate(object sender, TreeNodeMouseClickEventArgs e)
+            {
+                // 点击节点文字时选中；点击展开符号只展开
+                if (e.Node.Bounds.Contains(e.Location))
+                {
+                    SelectedNode = e.Node;
+                    dropDown.Close();
+                }
+            };
             ToolStripControlHost host = new ToolStripControlHost(treeView);
             host.AutoSize = false;
             host.Size = new Size(250, 200);
