@@ -24,8 +24,7 @@ namespace FastReport
     [Flags]
     public enum PreviewButtons
     {
-        None = 0, Print = 1, Open = 2, Save = 4, Email = 8, Find = 16, Zoom = 32, Outline = 64,
-        PageSetup = 128, Edit = 256, Watermark = 512, Navigator = 1024, Close = 2048
+        Print = 1, Open = 2, Save = 4, Find = 8, Zoom = 16, Outline = 32, Watermark = 64, Navigator = 128
     }
 
     public class PrintSettings
@@ -165,14 +164,19 @@ namespace FastReport
 
         private void ShowPreviewWindow()
         {
+            PreviewControl preview = new PreviewControl();
+            preview.ShowReport(this);
+            ShowWindow(preview);
+        }
+
+        private void ShowWindow(Control content)
+        {
             using (Form form = new Form())
             {
-                PreviewControl preview = new PreviewControl();
-                preview.Dock = DockStyle.Fill;
+                content.Dock = DockStyle.Fill;
                 form.Text = FileName;
                 form.Size = new System.Drawing.Size(800, 600);
-                form.Controls.Add(preview);
-                preview.ShowReport(this);
+                form.Controls.Add(content);
                 form.ShowDialog();
             }
         }
@@ -189,16 +193,9 @@ namespace FastReport
 
         public void Design()
         {
-            using (Form form = new Form())
-            {
-                DesignerControl designer = new DesignerControl();
-                designer.Dock = DockStyle.Fill;
-                form.Text = FileName;
-                form.Size = new System.Drawing.Size(800, 600);
-                form.Controls.Add(designer);
-                designer.Report = this;
-                form.ShowDialog();
-            }
+            DesignerControl designer = new DesignerControl();
+            designer.Report = this;
+            ShowWindow(designer);
         }
 
         public void Export(ExportBase export, string fileName)

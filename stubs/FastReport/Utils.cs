@@ -5,7 +5,7 @@ namespace FastReport.Utils
 {
     public enum UIStyle
     {
-        VisualStudio2005, Office2003, Office2007Blue, VistaGlass
+        VisualStudio2005
     }
 
     public static class Res
