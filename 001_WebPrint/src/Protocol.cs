@@ -20,7 +20,8 @@ namespace WebPrint
 
         public static void Read(string link)
         {
-            string rest = link.Substring(link.IndexOf("://") + 3);
+            int scheme = link.IndexOf("://");
+            string rest = scheme < 0 ? "" : link.Substring(scheme + 3);
             int end = rest.IndexOfAny(new char[] { '/', '?' });
             Action = (end < 0 ? rest : rest.Substring(0, end)).ToLower();
 
