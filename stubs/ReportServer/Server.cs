@@ -275,9 +275,10 @@ namespace ReportServer
         private string QueuedJob(string queue)
         {
             List<string[]> rows = new List<string[]>();
+            DataTable templates = Read(Templates);
             foreach (DataRow job in Read(Path.Combine(folder, "queue", queue + ".xml")).Rows)
             {
-                foreach (DataRow tpl in Read(Templates).Rows)
+                foreach (DataRow tpl in templates.Rows)
                 {
                     if ((string)tpl["Id"] == (string)job["Template"])
                     {
