@@ -60,6 +60,21 @@ namespace Tests
         }
 
         [Fact]
+        public void DesignLinkLoadsTheBaseReportKeepsTheTemplateThroughCancelledDialogsAndTellsAFailedSave()
+        {
+            SaveDerivedTemplate();
+            var messages = Ui.Run(() => Program.Open(Link("design", "&report=3&type=orders")).ShowDialog(),
+                form => EditThroughCancelledDialogs(form, "Derived page", "Edited page"));
+            Assert.Matches("(?s)Order list.*Derived page", Opened);
+            WebService.ReportTemplate saved = WebService.GetReportById("3");
+            Assert.Equal("Derived", saved.Name);
+            Assert.Contains("Text=\"Edited page\"", saved.Stream);
+            Assert.Contains("Orders by region", WebService.GetReportById("2").Stream);
+            Assert.Equal("0", WebService.GetReportById("4").Id);
+            Assert.Equal(new[] { "报表模板保存失败！" }, messages);
+        }
+
+        [Fact]
         public void MistakenLinksSaySoAndPrintNothing()
         {
             var messages = Ui.Run(() => Program.Open(Link("print", "&report=0&type=orders")).ShowDialog());

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -84,6 +85,29 @@ namespace Tests
             Assert.Contains("Order list", WebService.GetReportById("1").Stream);
             Assert.Contains("订单地区", listed);
             Assert.Contains("Orders by region", opened);
+        }
+
+        [Fact]
+        public void ABaseReportsPagesArePrintedFirst()
+        {
+            SaveDerivedTemplate();
+            using (ReportAPI api = new ReportAPI())
+                api.Run(2, "3", "orders", Region1, BaseUrl);
+            Assert.Matches("(?s)^Order list.*Lin Tao.*Derived page$", Printed.Trim());
+        }
+
+        [Fact]
+        public void CancelledDialogsKeepTheTemplateAndAFailedSaveIsTold()
+        {
+            List<string> messages;
+            using (ReportAPI api = new ReportAPI())
+                messages = Ui.Run(() => api.Run(0, "1", "orders", "", BaseUrl), form => EditThroughCancelledDialogs(form, "Order list", "Large orders"));
+            WebService.ReportTemplate saved = WebService.GetReportById("1");
+            Assert.Equal("订单列表", saved.Name);
+            Assert.Contains("Text=\"Large orders\"", saved.Stream);
+            Assert.Contains("Orders by region", WebService.GetReportById("2").Stream);
+            Assert.Equal("0", WebService.GetReportById("3").Id);
+            Assert.Equal(new[] { "报表模板保存失败！" }, messages);
         }
 
         [Fact]

@@ -202,6 +202,8 @@ namespace WebPrintOCX
             reportTpl.Stream = "";
             using (Report report = new Report())
             {
+                // 上次运行出错时留下的事件先卸下，免得重复
+                WireoffDesignerEvents();
                 WireupDesignerEvents();
                 report.LoadBaseReport += new CustomLoadEventHandler(report_LoadBaseReport);
 
@@ -267,7 +269,12 @@ namespace WebPrintOCX
 
         void report_LoadBaseReport(object sender, CustomLoadEventArgs e)
         {
-            OpenReport(e.Report, e.FileName);
+            // 基础报表：同类型模板中与之同名的那个
+            foreach (DataRow row in WebService.GetReportsOfSameTypeByTpl(reportTpl.Type, reportTpl.Id).Rows)
+            {
+                if ((String)row["Name"] == e.FileName)
+                    e.Report.Load(new MemoryStream(Encoding.UTF8.GetBytes(Tools.Base64Decode((String)row["Data"]))));
+            }
         }
 
         void DesignerSettings_CustomOpenDialog(object sender, OpenSaveDialogEventArgs e)
@@ -278,6 +285,11 @@ namespace WebPrintOCX
                 dlg.ReportsTable = sameType.Copy();
 
                 bool cancel = (dlg.ShowDialog() != DialogResult.OK);
+                if (cancel)
+                {
+                    e.Cancel = cancel;
+                    return;
+                }
 
                 foreach (DataRow row in sameType.Rows)
                 {
@@ -306,6 +318,8 @@ namespace WebPrintOCX
             using (SaveDialog dlg = new SaveDialog())
             {
                 e.Cancel = (dlg.ShowDialog() != DialogResult.OK);
+                if (e.Cancel)
+                    return;
                 e.FileName = dlg.ReportName;
                 reportTpl.Name = dlg.ReportName;
                 reportTpl.Id = "0";
@@ -314,7 +328,8 @@ namespace WebPrintOCX
 
         void DesignerSettings_CustomSaveReport(object sender, OpenSaveReportEventArgs e)
         {
-            SaveReport(e.Report, e.FileName);
+            if (!SaveReport(e.Report, e.FileName))
+                MessageBox.Show("报表模板保存失败！");
         }
 
         private void OpenReport(Report report, string reportName)

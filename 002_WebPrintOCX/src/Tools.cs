@@ -58,9 +58,11 @@ namespace WebPrintOCX
               try
               {
                   FileStream tfileStream = new FileStream(fName, FileMode.Create);
-                  StreamWriter writer = new StreamWriter(tfileStream);
-                  writer.Write(fData);
-                  writer.Close();
+                  using (StreamWriter writer = new StreamWriter(tfileStream))
+                  {
+                      writer.Write(fData);
+                      writer.Close();
+                  }
               }
               catch (IOException e)
               {
@@ -81,10 +83,9 @@ namespace WebPrintOCX
 
         public static string GetUnixTimeStamp()
         {
-            System.DateTime time0 = System.TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-            System.DateTime now = System.DateTime.Now;
-            // Milliseconds since the Unix epoch, with the epoch shifted to local time to match
-            // DateTime.Now; a difference of 12.5 ms rounds to 13.
+            System.DateTime time0 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            System.DateTime now = System.DateTime.UtcNow;
+            // Milliseconds since the Unix epoch, both times in UTC; a difference of 12.5 ms rounds to 13.
             long num = (long)Math.Round((now - time0).TotalMilliseconds, MidpointRounding.AwayFromZero);
             return num.ToString();            
         }
@@ -140,10 +141,12 @@ namespace WebPrintOCX
                {
                    try
                    {
-                       FileStream ss = File.OpenRead(filename);
-                       byte[] buff = ConvertStreamToByteBuffer(ss);
-                       ss.Close();
-                       return buff;
+                       using (FileStream ss = File.OpenRead(filename))
+                       {
+                           byte[] buff = ConvertStreamToByteBuffer(ss);
+                           ss.Close();
+                           return buff;
+                       }
                    }
                    catch (Exception ex)
                    {

@@ -105,7 +105,7 @@ namespace WebPrintOCX
         {
             string query = WebService.PostWebRequest(WebService.BaseURL
                             + "api/system/fastreports/data/tpl/save/" + tpl.Id + "|"
-                            + tpl.Type + "|" + tpl.Name,
+                            + tpl.Type + "|" + Uri.EscapeDataString(tpl.Name),
                             Tools.Base64Encode(tpl.Stream));
             return (query == "1");
         }
@@ -135,7 +135,7 @@ namespace WebPrintOCX
         public static SourcePackage GetSources(string type, string queryString, bool count = false)
         {
             string url = WebService.BaseURL + "api/system/fastreports/data/" + type + "/sources.xml";
-            string query = WebService.PostWebRequest(url, queryString);
+            string query = WebService.PostWebRequest(url, queryString, count);
             DataTable tmp = Tools.XmlStringToDataTable(query);
             SourcePackage result;
             if (tmp.Rows.Count == 1)
@@ -192,7 +192,8 @@ namespace WebPrintOCX
                 if (WebService.Platform != null && WebService.Platform.Length > 0)
                 {
                   webReq.Headers.Add("PLATFORM", WebService.Platform);
-                  webReq.Headers.Add("FastReportNoCount","Y");
+                  if (!count)
+                      webReq.Headers.Add("FastReportNoCount","Y");
                 }
                 webReq.ContentLength = bytes.Length;  
                 Stream reqStream = webReq.GetRequestStream();

@@ -64,7 +64,7 @@ namespace ReportServer
                 try
                 {
                     string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    string answer = Answer(Uri.UnescapeDataString(context.Request.Url.AbsolutePath), context.Request.Url.PathAndQuery, body);
+                    string answer = Answer(Uri.UnescapeDataString(context.Request.RawUrl.Split('?')[0]), context.Request.RawUrl, body);
                     context.Response.StatusCode = answer == null ? 404 : 200;
                     byte[] bytes = Encoding.UTF8.GetBytes(answer ?? "");
                     context.Response.ContentType = "text/xml; charset=utf-8";

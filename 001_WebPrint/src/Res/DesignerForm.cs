@@ -68,7 +68,12 @@ namespace WebPrint.Res
 
         private void report_LoadBaseReport(object sender, FastReport.CustomLoadEventArgs e)
         {
-            OpenReport(e.Report, e.FileName);
+            // 基础报表：同类型模板中与之同名的那个
+            foreach (DataRow dr in WebService.GetReportsOfSameTypeByTpl(reportTpl.Type, reportTpl.Id).Rows)
+            {
+                if ((string)dr["Name"] == e.FileName)
+                    e.Report.Load(new MemoryStream(Encoding.UTF8.GetBytes(Tools.Base64Decode((string)dr["Data"]))));
+            }
         }
 
         private void DesignerSettings_CustomOpenDialog(object sender, FastReport.Design.OpenSaveDialogEventArgs e)
@@ -79,6 +84,11 @@ namespace WebPrint.Res
                 dlg.ReportsTable = table.Copy();
 
                 bool cancel = dlg.ShowDialog() != DialogResult.OK;
+                if (cancel)
+                {
+                    e.Cancel = cancel;
+                    return;
+                }
 
                 foreach (DataRow dr in table.Rows)
                 {
@@ -106,6 +116,8 @@ namespace WebPrint.Res
             using (WebPrintOCX.SaveDialog saveDlg = new WebPrintOCX.SaveDialog())
             {
                 e.Cancel = saveDlg.ShowDialog() != DialogResult.OK;
+                if (e.Cancel)
+                    return;
                 e.FileName = saveDlg.ReportName;
                 reportTpl.Name = saveDlg.ReportName; 
                 /*
@@ -117,7 +129,8 @@ namespace WebPrint.Res
 
         private void DesignerSettings_CustomSaveReport(object sender, FastReport.Design.OpenSaveReportEventArgs e)
         {
-            SaveReport(e.Report, e.FileName);
+            if (!SaveReport(e.Report, e.FileName))
+                MessageBox.Show("报表模板保存失败！");
         }
 
         private void OpenReport(FastReport.Report report, string reportName)
