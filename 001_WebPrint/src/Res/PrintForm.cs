@@ -29,12 +29,12 @@ namespace WebPrint.Res
             this.label1 = new System.Windows.Forms.Label();
             base.SuspendLayout();
             this.label1.Dock = DockStyle.Fill;
-            this.label1.Font = new Font("幼圆", 9f, FontStyle.Regular, GraphicsUnit.Point, (byte)0x86);
+            this.label1.Font = new Font("幼圆", 9f, FontStyle.Regular, GraphicsUnit.Point, (byte)134);
             this.label1.ForeColor = Color.Salmon;
             this.label1.Location = new Point(0, 0);
             this.label1.Margin = new System.Windows.Forms.Padding(0);
             this.label1.Name = "label1";
-            this.label1.Size = new Size(0xa8, 0x1c);
+            this.label1.Size = new Size(168, 28);
             this.label1.TabIndex = 0;
             this.label1.Text = "打印中,请稍后……";
             this.label1.TextAlign = ContentAlignment.MiddleCenter;
@@ -43,10 +43,10 @@ namespace WebPrint.Res
             base.AutoScaleMode = AutoScaleMode.None;
             base.AutoValidate = AutoValidate.Disable;
             this.BackgroundImageLayout = ImageLayout.None;
-            base.ClientSize = new Size(0xa8, 0x1c);
+            base.ClientSize = new Size(168, 28);
             base.ControlBox = false;
             base.Controls.Add(this.label1);
-            this.Font = new Font("幼圆", 9f, FontStyle.Regular, GraphicsUnit.Point, (byte)0x86);
+            this.Font = new Font("幼圆", 9f, FontStyle.Regular, GraphicsUnit.Point, (byte)134);
             base.FormBorderStyle = FormBorderStyle.None;
             base.MaximizeBox = false;
             base.MinimizeBox = false;

@@ -44,12 +44,12 @@ namespace WebPrint.Res
             this.reportViewer.Location = new System.Drawing.Point(0, 0);
             this.reportViewer.Margin = new Padding(0);
             this.reportViewer.Name = "reportViewer";
-            this.reportViewer.Size = new System.Drawing.Size(0x4e2, 0x26b);
+            this.reportViewer.Size = new System.Drawing.Size(1250, 619);
             this.reportViewer.TabIndex = 0;
             this.reportViewer.Load += new EventHandler(this.reportViewer_Load);
             base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 12f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new System.Drawing.Size(0x4e2, 0x26b);
+            base.ClientSize = new System.Drawing.Size(1250, 619);
             base.Controls.Add(this.reportViewer);
             base.Icon = (System.Drawing.Icon)manager.GetObject("$this.Icon");
             base.Name = "ReportForm";

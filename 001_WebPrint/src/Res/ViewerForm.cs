@@ -37,12 +37,12 @@ namespace WebPrint.Res
             this.viewerCtrl.Location = new Point(0, 0);
             this.viewerCtrl.Name = "viewerCtrl";
             this.viewerCtrl.PageOffset = new Point(10, 10);
-            this.viewerCtrl.Size = new Size(0x43c, 0x27f);
+            this.viewerCtrl.Size = new Size(1084, 639);
             this.viewerCtrl.TabIndex = 0;
             this.viewerCtrl.UIStyle = FastReport.Utils.UIStyle.VisualStudio2005;
             base.AutoScaleDimensions = new SizeF(6f, 12f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x43c, 0x27f);
+            base.ClientSize = new Size(1084, 639);
             base.Controls.Add(this.viewerCtrl);
             base.Icon = (Icon)manager.GetObject("$this.Icon");
             base.Name = "ViewerForm";
