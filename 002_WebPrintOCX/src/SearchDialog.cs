@@ -26,7 +26,7 @@ namespace WebPrintOCX
             /// <summary>
             /// 树
             /// </summary>
-            Image,
+            Tree,
             /// <summary>
             /// 日期
             /// </summary>
@@ -68,7 +68,7 @@ namespace WebPrintOCX
                     case SearchControlType.ComboBox:
                         rowsPanel.Controls.Add(new SeaListBox(item, item.Data, item.Value));
                         break;
-                    case SearchControlType.Image:
+                    case SearchControlType.Tree:
                         rowsPanel.Controls.Add(new SeaTreeBox(item, item.Data, item.Value));
                         break;
                     default:

@@ -64,7 +64,7 @@ namespace WebPrintOCX
         /// <param name="dataXml">缺省数据集XML</param>
         public SearchItem(string type, string name, string value, string fieldId, string dataXml)
         {
-            _Type = type == "1" ? SearchDialog.SearchControlType.Text : (type == "2" ? SearchDialog.SearchControlType.ComboBox : (type == "3" ? SearchDialog.SearchControlType.Image : (type == "4" ? SearchDialog.SearchControlType.DateTime : default(SearchDialog.SearchControlType))));
+            _Type = type == "1" ? SearchDialog.SearchControlType.Text : (type == "2" ? SearchDialog.SearchControlType.ComboBox : (type == "3" ? SearchDialog.SearchControlType.Tree : (type == "4" ? SearchDialog.SearchControlType.DateTime : SearchDialog.SearchControlType.Text)));
             _Name = name;
             _Value = value;
             _FieldId = fieldId;
