@@ -14,13 +14,13 @@ namespace WebPrint
 
         public DataSource(string baseUrl, string queue)
         {
-            string query = WebService.PostWebRequest(baseUrl + "api/system/fastreports/data/queue/" + queue + ".xml", "");
-            DataTable tmp = Tools.XmlStringToDataTable(query);
-            if (tmp.Rows.Count == 1)
+            string answer = WebService.PostWebRequest(baseUrl + "api/system/fastreports/data/queue/" + queue + ".xml", "");
+            DataTable table = Tools.XmlStringToDataTable(answer);
+            if (table.Rows.Count == 1)
             {
-                tplName = (string)tmp.Rows[0]["Name"];
-                tplStream = Tools.Base64Decode((string)tmp.Rows[0]["Data"]);
-                data = Tools.XmlStringToDataSet(Tools.Base64Decode((string)tmp.Rows[0]["Sources"]));
+                tplName = (string)table.Rows[0]["Name"];
+                tplStream = Tools.Base64Decode((string)table.Rows[0]["Data"]);
+                data = Tools.XmlStringToDataSet(Tools.Base64Decode((string)table.Rows[0]["Sources"]));
             }
         }
     }

@@ -33,15 +33,15 @@ namespace WebPrintOCX
         /// <returns>结构ReportTemplate，Id=0时无报表</returns>
         public static ReportTemplate GetReportById(string id)
         {
-            string query = WebService.PostWebRequest(WebService.BaseURL + "api/system/fastreports/data/tpl/" + id + ".xml", "");
-            DataTable tmp = Tools.XmlStringToDataTable(query);
+            string answer = WebService.PostWebRequest(WebService.BaseURL + "api/system/fastreports/data/tpl/" + id + ".xml", "");
+            DataTable table = Tools.XmlStringToDataTable(answer);
             ReportTemplate result;
-            if (tmp.Rows.Count == 1)
+            if (table.Rows.Count == 1)
             {
-                result.Id = (string)tmp.Rows[0]["Id"];
-                result.Name = (string)tmp.Rows[0]["Name"];
-                result.Stream = Tools.Base64Decode((string)tmp.Rows[0]["Data"]);
-                result.Type = (string)tmp.Rows[0]["Type"];
+                result.Id = (string)table.Rows[0]["Id"];
+                result.Name = (string)table.Rows[0]["Name"];
+                result.Stream = Tools.Base64Decode((string)table.Rows[0]["Data"]);
+                result.Type = (string)table.Rows[0]["Type"];
             }
             else
             {
@@ -61,15 +61,15 @@ namespace WebPrintOCX
         /// <returns>结构ReportTemplate，Id=0时无报表</returns>
         public static ReportTemplate GetOneReportByType(string type)
         {
-            string query = WebService.PostWebRequest(WebService.BaseURL + "api/system/fastreports/data/" + type + "/tpl.xml", "");
-            DataTable tmp = Tools.XmlStringToDataTable(query);
+            string answer = WebService.PostWebRequest(WebService.BaseURL + "api/system/fastreports/data/" + type + "/tpl.xml", "");
+            DataTable table = Tools.XmlStringToDataTable(answer);
             ReportTemplate result;
-            if (tmp.Rows.Count == 1)
+            if (table.Rows.Count == 1)
             {
-                result.Id = (string)tmp.Rows[0]["Id"];
-                result.Name = (string)tmp.Rows[0]["Name"];
-                result.Stream = Tools.Base64Decode((string)tmp.Rows[0]["Data"]);
-                result.Type = (string)tmp.Rows[0]["Type"];
+                result.Id = (string)table.Rows[0]["Id"];
+                result.Name = (string)table.Rows[0]["Name"];
+                result.Stream = Tools.Base64Decode((string)table.Rows[0]["Data"]);
+                result.Type = (string)table.Rows[0]["Type"];
             }
             else
             {
@@ -90,10 +90,9 @@ namespace WebPrintOCX
         /// <returns>返回报表记录集字段包括[Id, Name]</returns>
         public static DataTable GetReportsOfSameTypeByTpl(string type, string id)
         {
-            string query = WebService.PostWebRequest(WebService.BaseURL + "api/system/fastreports/data/"
+            string answer = WebService.PostWebRequest(WebService.BaseURL + "api/system/fastreports/data/"
                 + type + "/tpl/not/" + id + ".xml", "");
-            DataTable tmp = Tools.XmlStringToDataTable(query);
-            return tmp;
+            return Tools.XmlStringToDataTable(answer);
         }
 
         /// <summary>
@@ -103,11 +102,11 @@ namespace WebPrintOCX
         /// <returns>成功返回true</returns>
         public static bool SaveTpl(ReportTemplate tpl)
         {
-            string query = WebService.PostWebRequest(WebService.BaseURL
+            string answer = WebService.PostWebRequest(WebService.BaseURL
                             + "api/system/fastreports/data/tpl/save/" + tpl.Id + "|"
                             + tpl.Type + "|" + Uri.EscapeDataString(tpl.Name),
                             Tools.Base64Encode(tpl.Stream));
-            return (query == "1");
+            return (answer == "1");
         }
 
         /// <summary>
@@ -118,8 +117,8 @@ namespace WebPrintOCX
         {
             if (WebService.CallURL != null && WebService.CallURL.Length > 0)
             {
-                string query = WebService.PostWebRequest(WebService.CallURL, "");
-                return (query == "1");
+                string answer = WebService.PostWebRequest(WebService.CallURL, "");
+                return (answer == "1");
             }
 
             return false;
@@ -135,21 +134,21 @@ namespace WebPrintOCX
         public static SourcePackage GetSources(string type, string queryString, bool count = false)
         {
             string url = WebService.BaseURL + "api/system/fastreports/data/" + type + "/sources.xml";
-            string query = WebService.PostWebRequest(url, queryString, count);
-            DataTable tmp = Tools.XmlStringToDataTable(query);
+            string answer = WebService.PostWebRequest(url, queryString, count);
+            DataTable table = Tools.XmlStringToDataTable(answer);
             SourcePackage result;
-            if (tmp.Rows.Count == 1)
+            if (table.Rows.Count == 1)
             {
-                DataRow tmp1 = tmp.Rows[0];
-                string data = (string)tmp1["Data"];
+                DataRow row = table.Rows[0];
+                string data = (string)row["Data"];
                 DataSet dataset = Tools.XmlStringToDataSet(Tools.Base64Decode(data));
-                string page = (string)tmp1["Page"];
-                string pageSize = (string)tmp1["pageSize"];
-                string total = (string)tmp1["Total"];
-                string totalPage = (string)tmp1["TotalPage"];
-                string sorts = (string)tmp1["Sorts"];
-                DataTable sorts1 = Tools.XmlStringToDataTable(Tools.Base64Decode(sorts));
-                result = new SourcePackage(dataset, Convert.ToInt32(page), Convert.ToInt32(pageSize), Convert.ToInt32(total), Convert.ToInt32(totalPage), sorts1);
+                string page = (string)row["Page"];
+                string pageSize = (string)row["pageSize"];
+                string total = (string)row["Total"];
+                string totalPage = (string)row["TotalPage"];
+                string sorts = (string)row["Sorts"];
+                DataTable sortsTable = Tools.XmlStringToDataTable(Tools.Base64Decode(sorts));
+                result = new SourcePackage(dataset, Convert.ToInt32(page), Convert.ToInt32(pageSize), Convert.ToInt32(total), Convert.ToInt32(totalPage), sortsTable);
             }
             else
             {
@@ -166,9 +165,8 @@ namespace WebPrintOCX
         public static DataTable GetSearchElements(string type)
         {
             string url = WebService.BaseURL + "api/system/fastreports/data/search/element/" + type + ".xml";
-            string query = WebService.PostWebRequest(url, "");
-            DataTable tmp = Tools.XmlStringToDataTable(query);
-            return tmp;
+            string answer = WebService.PostWebRequest(url, "");
+            return Tools.XmlStringToDataTable(answer);
         }
 
         /// <summary>
