@@ -335,9 +335,9 @@ namespace WebPrintOCX
         private void OpenReport(Report report, string reportName)
         {
             byte[] byteArray = System.Text.Encoding.UTF8.GetBytes(reportTpl.Stream);
-            MemoryStream strem = new MemoryStream(byteArray);
+            MemoryStream stream = new MemoryStream(byteArray);
             report.FileName = reportTpl.Name;
-            report.Load(strem);
+            report.Load(stream);
         }
 
         private bool SaveReport(Report report, string reportName)
@@ -350,8 +350,7 @@ namespace WebPrintOCX
                 var content = reader.ReadToEnd();
                 reportTpl.Name = reportName;
                 reportTpl.Stream = content;
-                Boolean result = WebService.SaveTpl(reportTpl);
-                return result;
+                return WebService.SaveTpl(reportTpl);
             }
         }
 

@@ -135,9 +135,7 @@ namespace WebPrint.Res
 
         private void OpenReport(FastReport.Report report, string reportName)
         {
-
-            string dec = reportTpl.Stream;
-            byte[] byteArray = System.Text.Encoding.UTF8.GetBytes(dec);
+            byte[] byteArray = System.Text.Encoding.UTF8.GetBytes(reportTpl.Stream);
             MemoryStream streamArray = new MemoryStream(byteArray);
 
             report.FileName = reportTpl.Name; 
@@ -154,8 +152,7 @@ namespace WebPrint.Res
                 string tplStream = sr.ReadToEnd();
                 reportTpl.Name = reportName;
                 reportTpl.Stream = tplStream;
-                bool flag = WebService.SaveTpl(reportTpl);
-                return flag;
+                return WebService.SaveTpl(reportTpl);
             }
         }
 
@@ -182,10 +179,8 @@ namespace WebPrint.Res
 
             }
 
-            DataSet data;
             WebPrintOCX.SourcePackage package = WebService.GetSources(reportTpl.Type, Protocol.Query, false);
-            data = package.Data;
-            report.RegisterData(data, "PHPSources");
+            report.RegisterData(package.Data, "PHPSources");
 
             designer.Report = report;
             designer.RefreshLayout();
