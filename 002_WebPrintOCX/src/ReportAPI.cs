@@ -55,7 +55,7 @@ namespace WebPrintOCX
         /// <summary>
         /// 版本号
         /// </summary>
-        public String Version = "1.3(2014-09-30)";
+        public String Version = WebService.VERSION;
 
         /// <summary>
         /// 构造函数
