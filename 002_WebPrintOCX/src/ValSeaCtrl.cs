@@ -7,7 +7,7 @@ namespace WebPrintOCX
     public class ValSeaCtrl : UserControl
     {
         public event EventHandler ButtonClicked;
-        private Boolean _Mode;
+        private Boolean _SingleMode;
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.ComboBox projectCtrl;
@@ -17,7 +17,7 @@ namespace WebPrintOCX
 
         public Boolean SingleMode
         {
-            get { return _Mode; }
+            get { return _SingleMode; }
         }
 
         public SearchItem SelectedItem
@@ -59,8 +59,8 @@ namespace WebPrintOCX
             operateCtrl.Items.Add(new ComboBoxItem("结尾", "LIKE_E"));
             operateCtrl.SelectedIndex = 0;
 
-            _Mode = SingleMode;
-            if (_Mode)
+            _SingleMode = SingleMode;
+            if (_SingleMode)
             {
                 eventBtn.Text = "-";
             }
@@ -77,7 +77,7 @@ namespace WebPrintOCX
         public override string ToString()
         {
             var selectedItem = (SearchItem)this.projectCtrl.SelectedItem;
-            if (selectedItem != null && this.valueControl.Text.Length > 0 && selectedItem.FieldId.ToString().Length > 0)
+            if (selectedItem != null && this.valueControl.Text.Length > 0 && selectedItem.FieldId.Length > 0)
             {
                 SearchResultItem sItem = new SearchResultItem();
                 sItem.DID = selectedItem.FieldId;
