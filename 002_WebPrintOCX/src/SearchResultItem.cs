@@ -26,15 +26,15 @@ namespace WebPrintOCX
         /// </summary>
         public override string ToString()
         {
-            string ss = "\"" + Escape(DID) + "\":[";
-            string split1 = "";
+            string json = "\"" + Escape(DID) + "\":[";
+            string separator = "";
             foreach (SearchResultSubItem item in CFG)
             {
-                ss += split1 + item.ToString();
-                split1 = ",";
+                json += separator + item.ToString();
+                separator = ",";
             }
-            ss += "]";
-            return ss;
+            json += "]";
+            return json;
         }
 
         /// <summary>
